@@ -24,7 +24,7 @@ namespace BinFileUtility
       int[] chunk = new int[3];
       chunk[0] = 0x180;
       // read 4 byte integer, [0x180,0x183]
-      chunk[1] = BitConverter.ToInt32(input, 0x180);
+      chunk[1] = BitConverter.ToInt32(input, chunk[0]);
       chunk[2] = BitConverter.ToInt32(input, chunk[0] + chunk[1] + 4);
       return chunk;
     }
