@@ -67,8 +67,7 @@ namespace BinFileUtility
           for (int j = 0; j < chunkSize[i]; j++)
           {
             r = r * 21 + 7;
-            p = (int)r & 0x7fff;
-            r = (uint)p;
+            r &= 0x7fff;
             p = (int)r % 255;
             output[offset++] ^= (byte)p;
           }
@@ -101,8 +100,7 @@ namespace BinFileUtility
           for (int j = 0; j < chunkSize[i]; j++)
           {
             r = r * 21 + 7;
-            p = (int)r & 0x7fff;
-            r = (uint)p;
+            r &= 0x7fff;
             p = (int)r % 255;
             output[offset] ^= (byte)p;
             offset++;
