@@ -59,7 +59,6 @@ namespace BinFileUtility
         int[] chunkSize = getChunkSizes(output);
 
         UInt32 r;
-        int p = 0;
         int offset = 0;
         for (int i = 0; i < 3; i++)
         {
@@ -68,8 +67,7 @@ namespace BinFileUtility
           {
             r = r * 21 + 7;
             r &= 0x7fff;
-            p = (int)r % 255;
-            output[offset++] ^= (byte)p;
+            output[offset++] ^= (byte)(r % 255);
           }
           // skip length
           offset += 4;
@@ -92,7 +90,6 @@ namespace BinFileUtility
         generateHeader(input, output, chunkSize);
         Buffer.BlockCopy(input, 0, output, 49, input.Length);
         UInt32 r;
-        int p = 0;
         int offset = 49;
         for (int i = 0; i < 3; i++)
         {
@@ -101,8 +98,7 @@ namespace BinFileUtility
           {
             r = r * 21 + 7;
             r &= 0x7fff;
-            p = (int)r % 255;
-            output[offset] ^= (byte)p;
+            output[offset] ^= (byte)(r % 255);
             offset++;
           }
           offset += 4;
