@@ -21,12 +21,12 @@ namespace BinFileUtility
     //                       y bytes - chunk 2 data
     private static int[] getChunkSizes(byte[] input)
     {
-      int[] chunk = new int[3];
-      chunk[0] = 0x180;
+      int[] chunkSize = new int[3];
+      chunkSize[0] = 0x180;
       // read 4 byte integer, [0x180,0x183]
-      chunk[1] = BitConverter.ToInt32(input, chunk[0]);
-      chunk[2] = BitConverter.ToInt32(input, chunk[0] + chunk[1] + 4);
-      return chunk;
+      chunkSize[1] = BitConverter.ToInt32(input, chunkSize[0]);
+      chunkSize[2] = BitConverter.ToInt32(input, chunkSize[0] + chunkSize[1] + 4);
+      return chunkSize;
     }
 
     // byte 0           security base value
